@@ -81,9 +81,10 @@ namespace UnityEngine {
                     hits.Add(new ControllerColliderHit { collider = blocker, point = point });
                 }
             }
+            // The hits come during the move, while velocity is still the last move's.
+            foreach (var hit in hits) Host.Send(gameObject, "OnControllerColliderHit", hit);
             isGrounded = (flags & CollisionFlags.Below) != 0;
             velocity = (transform.position - start) / Time.deltaTime;
-            foreach (var hit in hits) Host.Send(gameObject, "OnControllerColliderHit", hit);
             return flags;
         }
     }

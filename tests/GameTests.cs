@@ -52,7 +52,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void FallingKillsTheCharacterAndTellsItsListeners()
+    public void FallingKillsTheCharacterAndTellsItsListenersButATransportTellsNone()
     {
         Player[] players = SpawnTwo();
         Player fallen = players[2];
@@ -71,17 +71,20 @@ public class GameTests {
         Assert.Contains(fallen, All<Player>());
         Frames(62);
         Assert.DoesNotContain(fallen, All<Player>());
+        Assert.Contains("[sound] transport", Printed(players[0].OnTransported));
+        Assert.Equal(new[] { players[1] }, All<Player>());
+        Assert.Equal(new[] { true, true, false }, Armed());
     }
 
     [Fact]
-    public void TheLastDeathRestartsTheSceneAfterItsDelayWhileTheTimeRunsOn()
+    public void ADeathThatLeavesOnlyFrozenOnesRestartsTheSceneAfterItsDelayWhileTheTimeRunsOn()
     {
         Player[] players = SpawnTwo();
         ScoreKeeper keeper = Util.GetScoreKeeper();
         players[0].OnLaserHit(LaserBehavior.LaserType.KILL);
-        players[1].OnLaserHit(LaserBehavior.LaserType.KILL);
-        Assert.Equal(new[] { true, true, true }, Armed());
+        players[1].OnLaserHit(LaserBehavior.LaserType.FREEZE);
         players[2].OnLaserHit(LaserBehavior.LaserType.KILL);
+        Assert.Equal(new[] { true, true, true }, Armed());
         AreaController area = All<AreaController>().Single();
         Frames(118);
         Assert.True(area);
@@ -132,6 +135,7 @@ public class GameTests {
         string printed = Printed(() => audio.PlaySound(AudioController.Sound.DIE));
         Assert.StartsWith("[sound] die volume 0.50", printed);
         Assert.All(sources, s => Assert.InRange(s.pitch, 0.8f, 1.2f));
+        Assert.Contains(sources, s => s.pitch != 1);
         Assert.All(sources, s => Assert.Equal(0.3f, s.reverbZoneMix));
         Assert.Contains("door volume 0.70 pitch 1.00", Printed(() => audio.PlaySound(AudioController.Sound.DOOR)));
         Assert.Contains("No clip information for FOOTSTEP", Printed(() => audio.PlaySound(AudioController.Sound.FOOTSTEP)));
@@ -185,5 +189,143 @@ public class GameTests {
         players[0].transform.position = new Vector3(30, 0, 0);
         follower.Sync();
         Assert.InRange((follower.transform.position - Target()).magnitude, 0, 0.001f);
+    }
+
+    [Fact]
+    public void TheDoorOpensOnceBothSwitchesAreHeldThenDissolvesAndGoes()
+    {
+        Level.Start();
+        Level.Play(1, 0, 24);
+        Door door = All<Door>().Single();
+        Assert.Contains("[sound] door", Printed(() => Level.Play(1, 0, 45)));
+        Assert.Equal(new[] { "DoorDissolve", "RoofDissolve" }, door.GetComponent<MeshRenderer>().materials.Select(m => m.name));
+        Assert.All(All<DoorSwitch>(), s => Assert.False(s.pressable.GetArmed()));
+        Frames(60);
+        float dissolve = door.roofDissolveMat.GetFloat("_DissolveY");
+        Frames(1);
+        Assert.True(door.dissolveMat.GetFloat("_DissolveY") < dissolve);
+        Frames(70);
+        Assert.False(door.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ASwitchReleasedBeforeTheOtherIsPressedNoLongerCountsAndOneWithNoDoorIsDisarmed()
+    {
+        Level.Start();
+        GameObject lone = Level.Box("Switch", new Vector3(0, 0, -10), Vector3.zero);
+        var pressable = lone.AddComponent<Pressable>();
+        pressable.meshRenderer = lone.GetComponent<MeshRenderer>();
+        lone.AddComponent<DoorSwitch>().pressable = pressable;
+        Assert.Contains("No door for switch", Printed(() => Frames(1)));
+        Assert.False(pressable.GetArmed());
+        Player player = All<Player>().Single();
+        Pressable[] switches = All<DoorSwitch>().Select(s => s.pressable).Take(2).ToArray();
+        MeshRenderer door = All<Door>().Single().GetComponent<MeshRenderer>();
+        switches[0].OnPress(player);
+        switches[0].OnRelease(player);
+        Assert.Empty(Printed(() => switches[0].OnRelease(player)));
+        switches[1].OnPress(player);
+        Assert.Equal("Door", door.material.name);
+        switches[0].OnPress(player);
+        Assert.Equal("DoorDissolve", door.material.name);
+        Assert.Empty(Printed(() => switches[0].OnRelease(player)));
+    }
+
+    [Fact]
+    public void AFreezeLaserFreezesAndAKillLaserKillsWhatItHitsAndTheLineEndsThere()
+    {
+        Level.Start();
+        Player frozen = Level.Character(new Vector3(4, 0, -4)).GetComponent<Player>();
+        Player killed = Level.Character(new Vector3(11.5f, 0, 0)).GetComponent<Player>();
+        Frames(2);
+        Assert.True(frozen.IsFrozen() && !frozen.IsDead());
+        Assert.True(killed.IsDead());
+        Vector3[] line = Named("FREEZE laser").Single().GetComponent<LineRenderer>().GetPositions();
+        Assert.Equal(new Vector3(4, 1, -7), line[0]);
+        Assert.InRange(line[1].z, -4.54f, -4.52f);
+        Assert.InRange(line[2].z, -4.41f, -4.39f);
+        // The dead body lets the kill laser through to its full length.
+        Frames(1);
+        Assert.InRange(Named("KILL laser").Single().GetComponent<LineRenderer>().GetPositions()[2].z, -3.51f, -3.49f);
+    }
+
+    [Fact]
+    public void ALifetimeDestroysItsObjectWhenItEnds()
+    {
+        Host.Reset();
+        var effect = new GameObject("Effect");
+        effect.AddComponent<Lifetime>().lifetime = 0.5f;
+        Frames(30);
+        Assert.True(effect);
+        Frames(2);
+        Assert.False(effect);
+    }
+
+    [Fact]
+    public void InputMovesAndTurnsTheCharacterFasterWhenRunningWithFootstepsAndPushesTheCrate()
+    {
+        Level.Start();
+        Frames(1);
+        Player player = All<Player>().Single();
+        Level.Play(-1, 0, 12);
+        Assert.InRange(player.transform.position.x, -1.01f, -0.99f);
+        Assert.InRange(player.transform.forward.x, -1.01f, -0.99f);
+        Level.Play(1, 0, 12, run: true);
+        Assert.InRange(player.transform.position.x, 0.49f, 0.51f);
+        Assert.InRange(player.transform.forward.x, 0.99f, 1.01f);
+        string printed = Printed(() => Level.Play(-1, 0, 72));
+        Assert.InRange(player.transform.position.x, -1.11f, -1.09f);
+        Assert.True(All<Rigidbody>().Single().velocity.x < 0);
+        Assert.Contains("[sound] footstep", printed);
+    }
+
+    [Fact]
+    public void AJumpLeavesTheGroundAndGravityBringsItBackButAFrozenCharacterStaysPut()
+    {
+        Level.Start();
+        Frames(1);
+        Player player = All<Player>().Single();
+        Level.Play(0, 0, 10, jump: true);
+        Assert.True(player.transform.position.y > 0.3f);
+        Level.Play(0, 0, 40);
+        Assert.Equal(0, player.transform.position.y);
+        player.OnLaserHit(LaserBehavior.LaserType.FREEZE);
+        Level.Play(-1, 0, 10, jump: true);
+        Assert.Equal(Vector3.zero, player.transform.position);
+    }
+
+    [Fact]
+    public void TheEndPanelReportsTheGameAndOffersTheBonusFromThreeMultiRescues()
+    {
+        Level.Start();
+        Frames(1);
+        ScoreKeeper keeper = Util.GetScoreKeeper();
+        keeper.AddMultiRescue();
+        keeper.AddMultiRescue();
+        Frames(59);
+        Assert.EndsWith(": 2", keeper.multiText.text);
+        keeper.EndGame();
+        Assert.Equal("Congratulations!\r\n\r\nYou finished the game in 0.98 seconds.\r\n\r\nDeaths: 0\r\nMulti-rescues: 2\r\n\r\n" +
+            "Get 3 multi-rescues to unlock the bonus stage.\r\n", keeper.endText.text);
+        Assert.True(keeper.endPanel.activeSelf && !keeper.timeText.gameObject.activeSelf && !keeper.bonusButton.gameObject.activeSelf);
+        keeper.AddMultiRescue();
+        keeper.EndGame();
+        Assert.Contains("Multi-rescues: 3\r\n\r\nYou unlocked the bonus stage!", keeper.endText.text);
+        Assert.True(keeper.bonusButton.gameObject.activeInHierarchy);
+        keeper.EndBonus();
+        Assert.Equal("Congratulations!\r\n\r\nYou completed the bonus round!!\r\n", keeper.endText.text);
+        Assert.False(keeper.bonusButton.gameObject.activeSelf);
+        keeper.PressBonus();
+        Assert.False(keeper.endPanel.activeSelf);
+        Frames(1);
+        Assert.Equal("Bonus", Level.scenes[Application.loadedLevel]);
+    }
+
+    [Fact]
+    public void ATextureScrollsByItsSpeedEachSecond()
+    {
+        Level.Start();
+        Frames(60);
+        Assert.InRange(Named("Wall").Single().GetComponent<MeshRenderer>().material.mainTextureOffset.y, 0.49f, 0.51f);
     }
 }
