@@ -13,10 +13,7 @@ public class GameTests {
     static GameObject[] Named(string name) => All<GameObject>().Where(g => g.name == name).ToArray();
     static bool[] Armed() => All<PlayerPad>().Select(p => p.GetComponent<Pressable>().GetArmed()).ToArray();
 
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++) Host.Frame();
-    }
+    static void Frames(int n) => Level.Play(0, 0, n);
 
     // What the scripts print while the action runs.
     static string Printed(Action action)
