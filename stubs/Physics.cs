@@ -1,6 +1,7 @@
 // Stand-in for Unity: physics with axis-aligned boxes only.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
     [Flags]
@@ -54,6 +55,7 @@ namespace UnityEngine {
             var flags = CollisionFlags.None;
             var hits = new List<ControllerColliderHit>();
             Vector3 start = transform.position;
+            Collider[] colliders = Host.Colliders().ToArray();
             foreach (int a in new[] { 1, 0, 2 }) {
                 float d = motion[a];
                 if (d == 0) continue;
@@ -61,7 +63,7 @@ namespace UnityEngine {
                 Bounds box = bounds;
                 float edge = d > 0 ? box.max[a] : box.min[a], to = p[a] + d, reach = Math.Abs(d), hitFace = 0;
                 Collider blocker = null;
-                foreach (Collider c in Host.Colliders()) {
+                foreach (Collider c in colliders) {
                     Bounds other = c.bounds;
                     if (c == this || c.isTrigger || !box.Overlaps(other, a)) continue;
                     float face = d > 0 ? other.min[a] : other.max[a], gap = (face - edge) * Math.Sign(d);
@@ -76,7 +78,8 @@ namespace UnityEngine {
                 transform.position = p;
                 if (blocker) {
                     flags |= a != 1 ? CollisionFlags.Sides : d < 0 ? CollisionFlags.Below : CollisionFlags.Above;
-                    Vector3 point = (bounds.min + bounds.max) / 2;
+                    Bounds moved = bounds;
+                    Vector3 point = (moved.min + moved.max) / 2;
                     point[a] = hitFace;
                     hits.Add(new ControllerColliderHit { collider = blocker, point = point });
                 }
