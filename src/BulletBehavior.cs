@@ -19,14 +19,15 @@ public class BulletBehavior : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        transform.position += transform.forward * speed * Time.deltaTime;
+        Vector3 step = transform.forward * speed * Time.deltaTime;
+        transform.position += step;
 
         RaycastHit hit;
         // Excludes layers 9 and 10, Util.WEAPON_LAYER and Util.PLAYER_LAYER, so this ray ignores
         // other weapon objects and characters; Player reacts to weapon-layer triggers itself.
         int layerMask = ~(1 << 9 | 1 << 10);
-        // Looks 0.1 units ahead, measured from the position after this frame's move.
-        if (Physics.Raycast(transform.position, transform.forward, out hit, 0.1f, layerMask)) {
+        // Covers this frame's move from the position before it, and 0.1 units beyond.
+        if (Physics.Raycast(transform.position - step, transform.forward, out hit, step.magnitude + 0.1f, layerMask)) {
             GameObject go = hit.collider.gameObject;
             Die();
         }

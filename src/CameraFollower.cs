@@ -27,7 +27,9 @@ public class CameraFollower : MonoBehaviour, IPlayerLifeListener {
     public void Sync()
     {
         DetectPlayers();
-        transform.position = TargetPosition();
+        if (players.Count > 0) {
+            transform.position = TargetPosition();
+        }
         transform.rotation = Quaternion.Euler(TargetRotationEuler());
     }
 

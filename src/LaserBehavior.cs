@@ -69,6 +69,7 @@ public class LaserBehavior : MonoBehaviour {
     [ExposeMethod]
     public void ClearDebug()
     {
+        lrs = GetComponentsInChildren<LineRenderer>();
         foreach (var lr in lrs) {
             lr.positionCount = 0;
         }

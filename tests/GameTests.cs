@@ -152,6 +152,12 @@ public class GameTests {
         Assert.False(bullet);
         Assert.InRange(Named("ImpactFx").Single().transform.position.z, 2.25f, 2.4f);
         Assert.Contains("[sound] impact", printed);
+
+        // A faster bullet whose step ends inside the wall still dies there.
+        Level.Start();
+        All<TurretBehavior>().Single().bulletPrefab.GetComponent<BulletBehavior>().speed = 12;
+        Frames(30);
+        Assert.InRange(Named("ImpactFx").Single().transform.position.z, 1.75f, 2.25f);
     }
 
     [Fact]
