@@ -23,12 +23,11 @@ public class BulletBehavior : MonoBehaviour {
         transform.position += step;
 
         RaycastHit hit;
-        // Excludes layers 9 and 10, Util.WEAPON_LAYER and Util.PLAYER_LAYER, so this ray ignores
-        // other weapon objects and characters; Player reacts to weapon-layer triggers itself.
-        int layerMask = ~(1 << 9 | 1 << 10);
+        // Excludes the weapon and player layers, so this ray ignores other weapon objects and
+        // characters; Player reacts to weapon-layer triggers itself.
+        int layerMask = ~(1 << Util.WEAPON_LAYER | 1 << Util.PLAYER_LAYER);
         // Covers this frame's move from the position before it, and 0.1 units beyond.
         if (Physics.Raycast(transform.position - step, transform.forward, out hit, step.magnitude + 0.1f, layerMask)) {
-            GameObject go = hit.collider.gameObject;
             Die();
         }
     }

@@ -1,9 +1,6 @@
 using UnityEngine;
 
 public class Util {
-    /// <summary>
-    /// These must match the mask in BulletBehavior.
-    /// </summary>
     public const int WEAPON_LAYER = 9;
     public const int PLAYER_LAYER = 10;
     public const string PLAYER_TAG = "Player";
