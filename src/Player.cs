@@ -104,7 +104,6 @@ public class Player : MonoBehaviour {
 
     void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        GameObject go = hit.gameObject;
     }
 
     /// <summary>
@@ -138,7 +137,7 @@ public class Player : MonoBehaviour {
         dead = true;
         animator.speed = 0;
         if (deathFx != null) {
-            GameObject fx = Instantiate(deathFx, transform.position, Quaternion.identity) as GameObject;
+            Instantiate(deathFx, transform.position, Quaternion.identity);
         }
 
         // Listeners hear of the death at once, while the body stays for two seconds showing
