@@ -47,7 +47,7 @@ public class CameraFollower : MonoBehaviour, IPlayerLifeListener {
     void DetectPlayers()
     {
         players = new List<Player>();
-        GameObject[] gos = GameObject.FindGameObjectsWithTag("Player");
+        GameObject[] gos = GameObject.FindGameObjectsWithTag(Util.PLAYER_TAG);
         foreach (var go in gos) {
             if (go.active) {
                 players.Add(go.GetComponent<Player>());
